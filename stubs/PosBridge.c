@@ -5,7 +5,9 @@
  * Initialization, Synchronize and PayAppSell. No terminal is asked: PayAppSell returns at once,
  * then a thread of its own waits as a terminal waits for the customer, reports progress phases of
  * application 1 and ends the sale with the status given by the environment setting
- * POSBRIDGE_TRX_STATUS (default 0, OK). The structures follow PBWrapper's declarations.
+ * POSBRIDGE_TRX_STATUS (default 0, OK). POSBRIDGE_DELAY sets that wait in seconds (default 1); with
+ * 0 the terminal answers at once, within the PayAppSell call. The structures follow PBWrapper's
+ * declarations.
  */
 #include <pthread.h>
 #include <stdint.h>
@@ -30,9 +32,9 @@ typedef struct {
     int32_t is_dcc_transaction;
     uint32_t currency_amount;
     uint32_t decimal_digits;
-    char currency_code[4];
+    char16_t currency_code[4];
     float currency_rate;
-    char fee_description[21];
+    char16_t fee_description[21];
     uint32_t decision_timeout;
     uint32_t decision_id;
 } PB_PAYAPP_DCC_DATA;
@@ -67,6 +69,7 @@ static process_info_fn process_info;
 static char16_t terminal_id[9];
 static uint32_t stan;
 static int initialized;
+static unsigned delay;
 
 uint32_t GetPosBridgeVersion(uint16_t *major, uint16_t *minor, uint16_t *build, uint16_t *revision)
 {
@@ -96,7 +99,7 @@ uint32_t Synchronize(void)
 
 static void report(uint32_t phase_id, const char16_t *phase_description)
 {
-    sleep(1);
+    sleep(delay);
     if (process_info) process_info(PAYOPT, phase_id, phase_description);
 }
 
@@ -112,7 +115,7 @@ static void *run_sale(void *argument)
 
     report(1, u"Włóż lub zbliż kartę");
     report(2, u"Autoryzacja transakcji");
-    sleep(1);
+    sleep(delay);
 
     memset(&trx, 0, sizeof trx);
     localtime_r(&clock, &now);
@@ -141,11 +144,17 @@ uint32_t PayAppSell(trx_end_fn trx_end_callback, uint32_t amount, uint32_t cb_am
 {
     pthread_t thread;
     struct sale *sale;
+    const char *wait = getenv("POSBRIDGE_DELAY");
 
     if (!initialized) return FN_NOINIT;
     sale = malloc(sizeof *sale);
     if (!sale) return FN_RESOURCES_ERROR;
     *sale = (struct sale){ trx_end_callback, amount, cb_amount, operator_code };
+    delay = wait ? (unsigned)atoi(wait) : 1;
+    if (delay == 0) {
+        run_sale(sale);
+        return FN_OK;
+    }
     if (pthread_create(&thread, NULL, run_sale, sale) != 0) {
         free(sale);
         return FN_RESOURCES_ERROR;

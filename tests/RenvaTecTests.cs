@@ -16,7 +16,7 @@ namespace Tests
         const string Aut = "C:\\TaltavioPinPad\\aut.ini";
         const string Blad = "C:\\TaltavioPinPad\\blad.ini";
 
-        static string RunSale(bool withIni, string status)
+        static string RunSale(bool withIni, string status, string delay = null)
         {
             string folder = Path.Combine(Path.GetTempPath(), "renvatec-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -29,17 +29,23 @@ namespace Tests
                 UseShellExecute = false
             };
             if (status != null) start.EnvironmentVariables["POSBRIDGE_TRX_STATUS"] = status;
+            if (delay != null) start.EnvironmentVariables["POSBRIDGE_DELAY"] = delay;
             using (Process program = Process.Start(start))
             {
-                Assert.True(program.WaitForExit(60000), "the program did not close itself");
+                bool closed = program.WaitForExit(60000);
+                if (!closed) program.Kill();
+                Assert.True(closed, "the program did not close itself");
             }
             return folder;
         }
 
-        [Fact]
-        public void Sale_is_accepted_and_leaves_aut_ini()
+        // Delay "0": the terminal ends the sale within the PayAppSell call.
+        [Theory]
+        [InlineData(null)]
+        [InlineData("0")]
+        public void Sale_is_accepted_and_leaves_aut_ini(string delay)
         {
-            string folder = RunSale(true, null);
+            string folder = RunSale(true, null, delay);
             Assert.Contains("Akceptacja", File.ReadAllText(Path.Combine(folder, Aut)));
             Assert.False(File.Exists(Path.Combine(folder, Blad)));
         }

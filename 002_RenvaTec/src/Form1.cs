@@ -43,11 +43,11 @@ namespace RenvaTec
                 // throws and is handled by the catch below.
                 string kwota_api1 = params1[0].Replace("PLN", "");
                 kwota_api1 = kwota_api1.Replace(",", "");
-                pb1.PayAppSell(int.Parse(kwota_api1), 0, "", PosBridge.APPTRX_FLAGS.DEAFULT, 9999);
                 // Status text set on label1 drives label1_TextChanged. Text starting with
                 // "PRZETWARZAM:" counts as progress. Any other text is treated as a final result.
                 pb1.ProccessInfo += new PosBridge.FnAppsProcessInfo(pb1_ProccessInfo);
                 pb1.PayAppTrxEnd += new PosBridge.FnPayAppTrxEnd(pb1_PayAppTrxEnd);
+                pb1.PayAppSell(int.Parse(kwota_api1), 0, "", PosBridge.APPTRX_FLAGS.DEAFULT, 9999);
             }
             catch (Exception ex)
             {

@@ -38,6 +38,7 @@ namespace RenvaTec
             public Int32 length;
             public IntPtr value;
         }
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         public struct PB_PAYAPP_DCC_DATA
         {
             /// <summary>
