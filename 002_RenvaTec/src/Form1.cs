@@ -23,17 +23,11 @@ namespace RenvaTec
             {
                 wdt1 = new Wczytywanie_Danych_Transakcji();
                 string[] params1 = wdt1.Wydaj_Dane_z_pliku();
-                string aap = "C:\\TaltavioPinPad\\";
-                string bap = "interface=ETH comm_port=5010 broadcast_port=5000";
                 // Index 0 of the file data is the amount and index 1 is the terminal ID passed as
                 // tid. With fewer than two entries the indexing throws into the catch below.
-                string cap = params1[1];
-                int dap = 20;
-                bool eap = true;
-                int fap = 7;
-                // Arguments by parameter name: storage_path, connection_params, tid,
-                // transmission_timeout, loging_to_file, report_data_cleaning_depth.
-                pb1 = new PosBridge(aap, bap, cap, dap, eap, fap);
+                pb1 = new PosBridge(storage_path: "C:\\TaltavioPinPad\\",
+                    connection_params: "interface=ETH comm_port=5010 broadcast_port=5000",
+                    tid: params1[1], transmission_timeout: 20, loging_to_file: true, report_data_cleaning_depth: 7);
                 // A nonzero result throws PosBridgeException, so no sale is attempted.
                 pb1.Synchronize();
 
