@@ -90,29 +90,29 @@ namespace RenvaTec
         {
             // Index 0 is the amount, 1 the terminal ID; on a missing file index 0 holds
             // "Brak_Pliku" and index 1 stays null, on any exception both may be null.
-            string[] xz = new string[2];
+            string[] dane = new string[2];
             try
             {
                 string sciezka_ecr_conf = string.Format("C:\\TaltavioPinPad\\ECRConf.ini");
 
                 if (!File.Exists(sciezka_ecr_conf))
                 {
-                    xz[0] = "Brak_Pliku";
-                    Log_File("Brak_Pliku: " + xz[0]);
+                    dane[0] = "Brak_Pliku";
+                    Log_File("Brak_Pliku: " + dane[0]);
                 }
                 else
                 {
                     using (IniFile ini = new IniFile(sciezka_ecr_conf))
                     {
-                        xz[0] = ini.IniReadValue(IniSection.TRANSACTION, IniTransactionKey.AMOUNT_1);
-                        xz[1] = ini.IniReadValue(IniSection.CONFIGURATION, IniConfigurationKey.TID);
-                        Log_File("Wczytano: " + xz[0]);
-                        Log_File("Wczytano: " + xz[1]);
+                        dane[0] = ini.IniReadValue(IniSection.TRANSACTION, IniTransactionKey.AMOUNT_1);
+                        dane[1] = ini.IniReadValue(IniSection.CONFIGURATION, IniConfigurationKey.TID);
+                        Log_File("Wczytano: " + dane[0]);
+                        Log_File("Wczytano: " + dane[1]);
                     }
                 }
             }
             catch { }
-            return xz;
+            return dane;
         }
 
     }
