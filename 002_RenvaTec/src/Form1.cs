@@ -222,7 +222,7 @@ namespace RenvaTec
             StringBuilder temp = new StringBuilder(255);
             // The buffer holds 255 characters, so longer values are cut. A missing key returns the
             // default, which is empty.
-            int i = GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
+            GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
             return temp.ToString();
         }
 
