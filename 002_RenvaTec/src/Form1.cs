@@ -299,9 +299,8 @@ namespace RenvaTec
         public void Dispose()
         {
             uint res = PBWrapper.Close();
-            // In FN_RES, 10 is NOINIT, so closing a library that was never initialized is accepted
-            // like success.
-            if (res == 0 || res == 10) return;
+            // Closing a library that was never initialized (NOINIT) is accepted like success.
+            if (res == 0 || res == (uint)PosBridgeException.FN_RES.NOINIT) return;
             throw new PosBridgeException(res, "Close");
         }
 
