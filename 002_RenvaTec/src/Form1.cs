@@ -537,8 +537,8 @@ namespace RenvaTec
                 {
                     // A status outside TRX_STATUS makes EnumCast throw. The catch then reports it
                     // through ProccessInfo with phase -1, and PayAppTrxEnd is not raised.
-                    TRX_STATUS trx_status_unmanged = EnumCast<TRX_STATUS>((int)trx_status);
-                    PAYAPP_TRXEND? trx_details_unmanaged = null;
+                    TRX_STATUS status = EnumCast<TRX_STATUS>((int)trx_status);
+                    PAYAPP_TRXEND? details = null;
                     // A null details pointer still raises the event, with a status only and null
                     // details.
                     if (trx_details_ptr != IntPtr.Zero)
@@ -551,18 +551,18 @@ namespace RenvaTec
                             // Element i lies at the array base plus i times the struct size. With
                             // a 16-byte struct, i = 2 is read at base + 32. ToInt64 keeps the
                             // address whole in a 64-bit process.
-                            PBWrapper.PB_PAYAPP_ADDITIONAL_DATA t = (PBWrapper.PB_PAYAPP_ADDITIONAL_DATA)Marshal.PtrToStructure(new IntPtr(mtrxend_details.additional_data.ToInt64() + i * Marshal.SizeOf(typeof(PBWrapper.PB_PAYAPP_ADDITIONAL_DATA))), typeof(PBWrapper.PB_PAYAPP_ADDITIONAL_DATA));
+                            PBWrapper.PB_PAYAPP_ADDITIONAL_DATA data = (PBWrapper.PB_PAYAPP_ADDITIONAL_DATA)Marshal.PtrToStructure(new IntPtr(mtrxend_details.additional_data.ToInt64() + i * Marshal.SizeOf(typeof(PBWrapper.PB_PAYAPP_ADDITIONAL_DATA))), typeof(PBWrapper.PB_PAYAPP_ADDITIONAL_DATA));
                             // The bytes are copied into a managed array so the result does not
                             // depend on the native buffer after this call. A length of 0 gives an
                             // empty array.
-                            byte[] t1 = new byte[t.length];
-                            Marshal.Copy(t.value, t1, 0, t.length);
-                            additionals.Add(new KeyValuePair<ushort, byte[]>(t.tag, t1));
+                            byte[] bytes = new byte[data.length];
+                            Marshal.Copy(data.value, bytes, 0, data.length);
+                            additionals.Add(new KeyValuePair<ushort, byte[]>(data.tag, bytes));
                         }
                         // Sentinels become null: an operator_code of -1 and an amount_cb of 0. An
                         // empty additional list also becomes null. Invalid date fields, such as
                         // month 0, make the DateTime constructor throw into the catch below.
-                        PAYAPP_TRXEND tmp_trxend = new PAYAPP_TRXEND()
+                        details = new PAYAPP_TRXEND()
                         {
                             amount = (int)mtrxend_details.amount,
                             authorization_code = mtrxend_details.authorization_code,
@@ -591,9 +591,8 @@ namespace RenvaTec
                                 decision_id = (int)mtrxend_details.dcc_data.decision_id
                             }
                         };
-                        trx_details_unmanaged  = tmp_trxend;
                     }
-                    PayAppTrxEnd(trx_status_unmanged, trx_details_unmanaged);
+                    PayAppTrxEnd(status, details);
                 }
                 catch (Exception e)
                 {
